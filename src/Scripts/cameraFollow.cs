@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class cameraFollow : MonoBehaviour
+{
+	public Transform target;
+	public float smooth;
+
+    // Update is called once per frame
+    void LateUpdate()
+    {
+        if(target == null)
+		{
+            if (FindObjectOfType<player>() != null && FindObjectOfType<player>().isLocalPlayer)
+			{
+                target = FindObjectOfType<player>().transform;
+            }
+			return;
+		}
+
+        transform.position = target.position + new Vector3(0, 0, -10);
+    }
+}
