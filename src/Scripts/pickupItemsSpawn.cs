@@ -1,3 +1,4 @@
+using System.Collections;
 using Mirror;
 using UnityEngine;
 
@@ -7,6 +8,30 @@ public class pickupItemsSpawn : NetworkBehaviour
 	public float radius;
 	public int curAsteroids;
 	public int maxAsteroids;
+
+	public override void OnStartServer()
+	{
+		base.OnStartServer();
+		StartCoroutine(spawn());
+	}
+
+	IEnumerator spawn()
+	{
+		while (true)
+		{
+			curAsteroids = FindObjectsOfType<pickupItem>().Length;
+			for (var i = curAsteroids; i < maxAsteroids; i++)
+			{
+				var p = randomPointOnMap();
+				if (p != Vector2.zero)
+				{
+					NetworkServer.Spawn(Instantiate(asteroid, p, Quaternion.identity));
+					curAsteroids++;
+				}
+			}
+			yield return null;
+		}
+	}
 
 	public Vector2 randomPointOnMap()
 	{
