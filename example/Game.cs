@@ -40,7 +40,7 @@ public class Game
         public loadScene menu;
     }
 
-    public Game(string prefsFolder, int asteroids = 20, int savePoints = 3)
+    public Game(string prefsFolder, int asteroids = 40, int savePoints = 3)
     {
         World.Clear();
         this.prefsFolder = prefsFolder;
@@ -65,7 +65,7 @@ public class Game
         p.shipLevelsImgs = Enumerable.Range(0, 10).Select(_ => new Sprite()).ToArray();
         p.bulletPref = bulletPrefab;
         p.explosion = explosion;
-        p.movingSpeed = 5;
+        p.movingSpeed = 10;
         p.nextBulletWaitTime = 0.25f;
 
         var asteroid = Prefab("Asteroid", "asteroid");
@@ -80,20 +80,20 @@ public class Game
         savePointPrefab.AddComponent<savePoint>();
         savePointPrefab.AddComponent<Collider2D>().radius = 1.5f;
 
-        // The server's scene: a map of radius 50, whose points lie within 20 of its centre, walled by playzones.
+        // The server's scene: a map of radius 80, whose points lie within 50 of its centre, walled by playzones.
         var server = new GameObject("Server");
         var field = server.AddComponent<pickupItemsSpawn>();
         field.asteroid = asteroid;
-        field.radius = 50;
+        field.radius = 80;
         field.maxAsteroids = asteroids;
         var points = server.AddComponent<savePointsSpawner>();
         points.savePointPrefab = savePointPrefab;
-        points.radius = 50;
+        points.radius = 80;
         points.maxPoints = savePoints;
         points.spawnTimer = 30;
         foreach (var (x, y) in new[] { (1, 0), (-1, 0), (0, 1), (0, -1) })
         {
-            var zone = Make<playzone>("playzone", server, new Vector3(x * 1050, y * 1050));
+            var zone = Make<playzone>("playzone", server, new Vector3(x * 1080, y * 1080));
             zone.gameObject.AddComponent<Collider2D>().radius = 1000;
         }
         server.AddComponent<NetworkManager>().StartServer();

@@ -83,7 +83,7 @@ public class GameTests
         ship.transform.position = Vector3.zero;
         Run("stick 50 -50", "wait 1");
         var moved = ship.transform.position;
-        Assert.InRange(moved.x, 2f, 3f);
+        Assert.InRange(moved.x, 4.5f, 5.5f);
         Assert.Equal(-moved.x, moved.y, 3);
     }
 
@@ -183,9 +183,9 @@ public class GameTests
     public void PlayzonePutsAShipThatLeavesBackOnTheMap()
     {
         var ship = Enter("mikey");
-        ship.transform.position = new Vector3(60, 0);
+        ship.transform.position = new Vector3(90, 0);
         Run("wait 0.1");
-        Assert.InRange(Vector2.Distance(ship.transform.position, Vector2.zero), 0, 20);
+        Assert.InRange(Vector2.Distance(ship.transform.position, Vector2.zero), 0, 50);
     }
 
     [Fact]
