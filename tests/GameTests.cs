@@ -53,9 +53,9 @@ public class GameTests
     [Fact]
     public void EncryptorRoundTripsAndHidesTheStat()
     {
-        var sealed_ = Encryptor.encrypt("1500");
-        Assert.NotEqual("1500", sealed_);
-        Assert.Equal("1500", Encryptor.decrypt(sealed_));
+        var hidden = Encryptor.encrypt("1500");
+        Assert.NotEqual("1500", hidden);
+        Assert.Equal("1500", Encryptor.decrypt(hidden));
     }
 
     [Fact]
