@@ -85,6 +85,19 @@ public class GameTests
         var moved = ship.transform.position;
         Assert.InRange(moved.x, 4.5f, 5.5f);
         Assert.Equal(-moved.x, moved.y, 3);
+        Run("stick 5 0", "wait 1");
+        Assert.Equal(moved.x, ship.transform.position.x, 3);
+    }
+
+    [Fact]
+    public void CameraFollowsTheShipOfTheDeviceInFront()
+    {
+        Enter("camera1");
+        Run("device 2");
+        var ship = Enter("camera2");
+        ship.transform.position = new Vector3(7, 3);
+        Run("wait 0.1");
+        Assert.Equal((Vector2)ship.transform.position, (Vector2)Object.FindObjectOfType<cameraFollow>().transform.position);
     }
 
     [Fact]

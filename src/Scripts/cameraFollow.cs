@@ -10,9 +10,12 @@ public class cameraFollow : MonoBehaviour
     {
         if(target == null)
 		{
-            if (FindObjectOfType<player>() != null && FindObjectOfType<player>().isLocalPlayer)
+            foreach (player p in FindObjectsOfType<player>())
 			{
-                target = FindObjectOfType<player>().transform;
+                if (p.isLocalPlayer)
+                {
+                    target = p.transform;
+                }
             }
 			return;
 		}

@@ -29,7 +29,7 @@ public class joystick : MonoBehaviour
 
 		if (temp.magnitude < .1f)
 		{
-			return;
+			temp = Vector2.zero;
 		}
 
 		input = temp;

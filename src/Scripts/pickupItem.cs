@@ -27,7 +27,7 @@ public class pickupItem : NetworkBehaviour
 		}
 		else
 		{
-			playerGODamage.RpcPickupItem(hasReward, reward);
+			playerGODamage._addAsteroid(hasReward, reward);
 			NetworkServer.Spawn(Instantiate(explosionAnim, transform.position, Quaternion.identity));
 			NetworkServer.Destroy(this.gameObject);
 		}

@@ -1,5 +1,5 @@
 // Stand-in for Mirror, written from what the scripts in src/ call: Mirror's host mode in one process. The game
-// server and the clients of the devices that the host runs share every object: [Command], [ClientRpc] and
+// server and the clients of the devices that the host runs share every object: [Command], [ClientRpc], [Server] and
 // [TargetRpc] methods run as plain calls on it, and SyncVars are plain fields.
 using System;
 using System.Collections.Generic;
@@ -12,6 +12,7 @@ namespace Mirror
     public class CommandAttribute : Attribute { }
     public class ClientRpcAttribute : Attribute { }
     public class TargetRpcAttribute : Attribute { }
+    public class ServerAttribute : Attribute { }
 
     public class NetworkConnection
     {

@@ -166,7 +166,7 @@ public class player : NetworkBehaviour
     }
     [Command]
     void CmdupdatePlayerSaveData(string _health, string balance, string tempBalance, string destroyedAsteroids, string destroyedPlayers ){
-        updatePlayerSaveData(_health, balance, tempBalance, destroyedAsteroids, destroyedPlayers);
+        StartCoroutine(readPlayerData()); // the server reads the pilot's record itself
     }
     void updatePlayerSaveData(string _health, string balance, string tempBalance, string destroyedAsteroids, string destroyedPlayers){
         health = _health;
@@ -241,7 +241,7 @@ public class player : NetworkBehaviour
         }
         attackPlayer(shooter, target, amnt);
     }
-    [Command]
+    [Server]
     public void CmdAttackPlayer(GameObject shooter,GameObject target,int amnt){
         attackPlayer(shooter,target,amnt);
     }
@@ -299,7 +299,7 @@ public class player : NetworkBehaviour
             pdata.playerTxt.text = Encryptor.decrypt(playersDestroyed);
         }
     }
-     [Command]void CmdRequestRespawn(GameObject target){
+     [Server]void CmdRequestRespawn(GameObject target){
         respawn(target);
     }
     void respawn(GameObject target){
@@ -400,7 +400,10 @@ public class player : NetworkBehaviour
     }
     [Command]
     void CmdUpdateBalanceOnServer(string _crypto, string _tempCrypto){
-        updateBalanceOnServer(_crypto, _tempCrypto);
+        int total = int.Parse(Encryptor.decrypt(crypto)) + int.Parse(Encryptor.decrypt(tempCrypto));
+        if(Encryptor.decrypt(_crypto) == total.ToString() && Encryptor.decrypt(_tempCrypto) == "0"){
+            updateBalanceOnServer(_crypto, _tempCrypto);
+        }
     }
     void updateBalanceOnServer(string _crypto, string _tempCrypto){
         crypto = _crypto;
@@ -580,7 +583,7 @@ public class player : NetworkBehaviour
     }
 
     #region Asteroid Collecting
-    [Command]
+    [Server]
     void CmdAddAsteroid(string rewarded, string reward){
         _addAsteroid(rewarded,reward);
     }
