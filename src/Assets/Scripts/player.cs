@@ -144,24 +144,24 @@ public class player : NetworkBehaviour
         Debug.Log(req.text);
         string[]seperator = {"<td>"};
         string[] opt;
-        string name,
-        healthcurrent,
+        string shipHealth,
         balance,
-        templebal,
-        datetaken;
+        tempBalance,
+        destroyedAsteroids,
+        destroyedPlayers;
 
 
         opt = req.text.Split(seperator, System.StringSplitOptions.RemoveEmptyEntries);
-        name = Encryptor.encrypt(opt[3]);
-        healthcurrent = Encryptor.encrypt(opt[1]);
-        balance = Encryptor.encrypt(opt[2]);
-        templebal = Encryptor.encrypt(opt[4]);
-        datetaken = Encryptor.encrypt(opt[5]);
+        shipHealth = Encryptor.encrypt(opt[3]);
+        balance = Encryptor.encrypt(opt[1]);
+        tempBalance = Encryptor.encrypt(opt[2]);
+        destroyedAsteroids = Encryptor.encrypt(opt[4]);
+        destroyedPlayers = Encryptor.encrypt(opt[5]);
 
         if(isServer){
-            updatePlayerSaveData(name,healthcurrent,balance, templebal, datetaken);
+            updatePlayerSaveData(shipHealth,balance,tempBalance, destroyedAsteroids, destroyedPlayers);
         }else{
-            CmdupdatePlayerSaveData(name,healthcurrent,balance, templebal, datetaken);
+            CmdupdatePlayerSaveData(shipHealth,balance,tempBalance, destroyedAsteroids, destroyedPlayers);
         }
     }
     [Command]
