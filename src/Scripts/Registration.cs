@@ -46,10 +46,10 @@ public class Registration : MonoBehaviour
 	{
 		WWWForm form = new WWWForm();
 		form.AddField("name", address);
-		WWW UnityWebRequest = new WWW("http://orbit-server.example/orbitmmo/login.php", form);
-		yield return UnityWebRequest;
-		Debug.Log(UnityWebRequest.text);
-		if (!string.IsNullOrEmpty(UnityWebRequest.text) && UnityWebRequest.text[0] == '0')
+		WWW req = new WWW("http://orbit-server.example/orbitmmo/login.php", form);
+		yield return req;
+		Debug.Log(req.text);
+		if (!string.IsNullOrEmpty(req.text) && req.text[0] == '0')
 		{
 			PlayerPrefs.SetString("address", address);
 			PlayerPrefs.Save();
