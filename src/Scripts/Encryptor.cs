@@ -11,22 +11,20 @@ public static class Encryptor
 	public static string encrypt(string input)
 	{
 
-		byte[] IV = Encoding.UTF8.GetBytes(input);
+		byte[] bytes = Encoding.UTF8.GetBytes(input);
 
 		using (MD5CryptoServiceProvider provider = new MD5CryptoServiceProvider())
 		{
 			byte[] KEY = provider.ComputeHash(Encoding.UTF8.GetBytes(hash));
 
-			TripleDESCryptoServiceProvider tdesProvider = new TripleDESCryptoServiceProvider()
+			using (TripleDESCryptoServiceProvider tdes = new TripleDESCryptoServiceProvider()
 			{
 				Key = KEY,
 				Mode = CipherMode.ECB,
 				Padding = PaddingMode.PKCS7
-			};
-
-			using (TripleDESCryptoServiceProvider tdes = tdesProvider)
+			})
 			{
-				byte[] result = tdes.CreateEncryptor().TransformFinalBlock(IV, 0, IV.Length);
+				byte[] result = tdes.CreateEncryptor().TransformFinalBlock(bytes, 0, bytes.Length);
 				return Convert.ToBase64String(result, 0, result.Length);
 			}
 		}
@@ -41,14 +39,12 @@ public static class Encryptor
 		{
 			byte[] KEY = provider.ComputeHash(Encoding.UTF8.GetBytes(hash));
 
-			TripleDESCryptoServiceProvider tdesProvider = new TripleDESCryptoServiceProvider()
+			using (TripleDESCryptoServiceProvider tdes = new TripleDESCryptoServiceProvider()
 			{
 				Key = KEY,
 				Mode = CipherMode.ECB,
 				Padding = PaddingMode.PKCS7
-			};
-
-			using (TripleDESCryptoServiceProvider tdes = tdesProvider)
+			})
 			{
 				byte[] decode = tdes.CreateDecryptor().TransformFinalBlock(bytes, 0, bytes.Length);
 				return Encoding.UTF8.GetString(decode);
