@@ -292,7 +292,7 @@ public class player : NetworkBehaviour
     void updatePlayerStat(){
         if(isLocalPlayer && pdata != null && health.Length > 0){
             pdata.healthTxt.text = Encryptor.decrypt(health) + " HP";
-            pdata.healthBar.localScale = new Vector2(float.Parse(Encryptor.decrypt(health))/ 100f ,1);
+            pdata.healthBar.localScale = new Vector2(float.Parse(Encryptor.decrypt(health))/ maxHealth ,1);
             pdata.balanceTxt.text = Encryptor.decrypt(crypto);
             pdata.tempBalanceTxt.text = Encryptor.decrypt(tempCrypto);
             pdata.asteroidTxt.text = Encryptor.decrypt(asteroidsDestroyed);
@@ -536,7 +536,7 @@ public class player : NetworkBehaviour
                     pdata.asteroidHealthBar.localScale = new Vector2(pickup.health / 100f,1);
                     pdata.targetIndicator.position = pickup.transform.position;
                     if(Encryptor.decrypt(pickup.hasReward).Contains("1")){
-                        pdata.rewardTxt.text = Encryptor.decrypt(pickup.reward.ToString());
+                        pdata.rewardTxt.text = Encryptor.decrypt(pickup.reward);
                     }else{
                         pdata.rewardTxt.text = "No reward available";
                     }
@@ -563,7 +563,7 @@ public class player : NetworkBehaviour
                         break;
                     }
                    
-                    pdata.enemyHealthBar.localScale = new Vector2(float.Parse(Encryptor.decrypt(p.health))/ 100f ,1);
+                    pdata.enemyHealthBar.localScale = new Vector2(float.Parse(Encryptor.decrypt(p.health))/ p.maxHealth ,1);
                     pdata.targetIndicator.position = p.transform.position;
                     pdata.enemynameTxt.text= p.pname;
                     pdata.enemyAsteroidDestroyedTxt.text = Encryptor.decrypt(p.asteroidsDestroyed);
