@@ -29,9 +29,9 @@ public class savePointsSpawner : NetworkBehaviour
     {
         while (true)
         {
-            foreach (var  pickup in FindObjectsOfType<savePoint>())
+            foreach (var point in FindObjectsOfType<savePoint>())
             {
-                Destroy(pickup.gameObject);
+                Destroy(point.gameObject);
             }
 
             var positions = new List<Vector2>();
