@@ -15,19 +15,19 @@ public class pickupItem : NetworkBehaviour
 
 	public void damage(float amnt, bullet b)
 	{
-		player playerGODamage = b.playerGO.GetComponent<player>();
+		player playerGOPlayer = b.playerGO.GetComponent<player>();
 		if (health - amnt > 0)
 		{
 			health -= amnt;
-			if (playerGODamage == null)
+			if (playerGOPlayer == null)
 			{
 				return;
 			}
-			playerGODamage.RpcFocusAsteroid(this.gameObject);
+			playerGOPlayer.RpcFocusAsteroid(this.gameObject);
 		}
 		else
 		{
-			playerGODamage._addAsteroid(hasReward, reward);
+			playerGOPlayer._addAsteroid(hasReward, reward);
 			NetworkServer.Spawn(Instantiate(explosionAnim, transform.position, Quaternion.identity));
 			NetworkServer.Destroy(this.gameObject);
 		}
